@@ -14,13 +14,10 @@ using ICSharpCode.Core;
 using log4net;
 
 using Fenvevo.Account.Applications.AccountInfo;
-using Fenvevo.Account.Applications.AccountInfo.AddRemove;
 using Fenvevo.Account.Applications.AccountInfoExport.Exceptions;
 using Fenvevo.Controls;
 using Fenvevo.Core.Services.Configuration;
-using Fenvevo.Core.Workbench.Views.QuickAccessToolBar;
 using Fenvevo.Core.Workbench.Views.ViewManager;
-using Fenvevo.Core.Workbench.Views.ViewPanel;
 using Fenvevo.Data;
 using Fenvevo.Device.Applications.CommonDeviceProperties;
 using Fenvevo.Versioning;
@@ -213,14 +210,14 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
     /// типы файлов с последним расширением
     /// </summary>
     public static string GetXmlFilter () {
-      return ResourceService.GetString( "xml_file_filter" ) + "|*.xml";
+      return ResourceService.GetString( "xml_file_filter" );
     }
 
     /// <summary>
     /// типы файлов с последним расширением
     /// </summary>
     public static string GetCsvFilter () {
-      return ResourceService.GetString( "csv_file_filter" ) + "|*.csv";
+      return ResourceService.GetString( "csv_file_filter" );
     }
     /// <summary>
     /// название таблицы для сохранения в xml
@@ -1419,7 +1416,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
               columnValue["scanTotalR"] = acc.ScanTotalR;
               columnValue["scanOtherR"] = acc.ScanOtherR;
               columnValue["fAXTransmissionR"] = acc.FAXTransmissionR;
-              columnValue["fAXTransmissionPortR"] = acc._FAXTransmissionPortR;
+              columnValue["fAXTransmissionPortR"] = acc.FAXTransmissionPortR;
               break;
             }
 

@@ -70,7 +70,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport.Commands
 
 		public override void Run()
 		{
-			CounterSummary.CounterSummary sum = new CounterSummary.CounterSummary(Fenvevo.Account.Applications.AccountInfo.AccountType.DeviceAccount);
+			CounterSummary.CounterSummary sum = new CounterSummary.CounterSummary(Fenvevo.Account.Applications.AccountInfo.AccountType.Device);
 			sum.ShowDialog();
 		}
 
@@ -84,7 +84,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport.Commands
 
 		public override void Run()
 		{
-			CounterSummary.CounterSummary sum = new CounterSummary.CounterSummary(Fenvevo.Account.Applications.AccountInfo.AccountType.SubAccount);
+			CounterSummary.CounterSummary sum = new CounterSummary.CounterSummary(Fenvevo.Account.Applications.AccountInfo.AccountType.Account);
 			sum.ShowDialog();
 		}
 

@@ -494,6 +494,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport.CounterSummary
                     arrColumnWidth = quickView.Properties["ColumnWidth"].Split(';');
                 }
             }
+            this.SetColumnWidth(arrColumnWidth);
 
             searchCriteria = new StringBuilder();
             foreach (string id in listID)
@@ -749,7 +750,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport.CounterSummary
                     if (long.TryParse(sValue, out lvalue))
                     {
                         System.TimeSpan ts = System.TimeSpan.FromSeconds(lvalue);
-                        return string.Format(FAXTRANSMISSIONTIME_column_value_format_string, ts.Hours, ts.Minutes, ts.Seconds);
+                        return string.Format(FAXTRANSMISSIONTIME_column_value_format_string, (int)ts.TotalHours, ts.Minutes, ts.Seconds);
                     }
                     else
                     {
