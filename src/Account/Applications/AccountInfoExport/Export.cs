@@ -1446,7 +1446,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
       int pos = 0;
       foreach ( System.Data.DataRow row in result ) {
         var distAlternative = alternativeList[pos];
-        var input = row[ accountIndex ];
+        var input = row[ firstId ];
         if ( !( input is string ) ) {
           Export.logger.Debug( "Export(Accounting)->GetListByIds Sorting. found non string account ID" );
           break;
