@@ -60,18 +60,34 @@ namespace NetViewer.Tests
         }
 
         /// <summary>
-        /// Starts the program on the data (the sample where null), shows its main window and selects the quick view.
+        /// The data file of the test that runs.
         /// </summary>
-        public static WorkbenchForm Start(string printers, string quickView)
+        public static string DataFile
+        {
+            get { return Path.Combine(Folder, TestContext.CurrentContext.Test.MethodName + "-printers.xml"); }
+        }
+
+        /// <summary>
+        /// Starts the program on the data (the sample where null), shows its main window and selects the quick view;
+        /// with quickViews, the main window shows those quick views instead of the program's own.
+        /// </summary>
+        public static WorkbenchForm Start(string printers, string quickView, string quickViews = null)
         {
             string[] args = { };
             if (printers != null)
             {
-                args = new[] { NewFile("printers.xml") };
-                File.WriteAllText(args[0], printers);
+                args = new[] { DataFile };
+                File.WriteAllText(DataFile, printers);
             }
 
             WorkbenchForm workbench = Program.Start(args);
+            if (quickViews != null)
+            {
+                workbench.Dispose();
+                string file = NewFile("quickviews.xml");
+                File.WriteAllText(file, quickViews);
+                workbench = new WorkbenchForm(file);
+            }
             workbench.Show();
             TreeView tree = workbench.Controls.OfType<TreeView>().Single();
             tree.SelectedNode = Nodes(tree.Nodes).Single(node => node.Text == quickView);
