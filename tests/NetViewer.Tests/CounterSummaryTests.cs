@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Data;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -170,6 +171,8 @@ namespace NetViewer.Tests
                     summary.Close();
                     return true;
                 });
+                Ui.WaitFor(() => AccountInfo.Instance.ViewingAccountsList.Count == 3
+                    && ((DataRowView)AccountInfo.Instance.ViewingAccountsList[0])["PRINT_TOTAL"].Equals(1016m));
             }
         }
 

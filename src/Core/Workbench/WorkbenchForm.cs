@@ -5,7 +5,9 @@ using System.IO;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using Fenvevo.Account.Applications.AccountInfoExport.Commands;
+using Fenvevo.Account.Data.AccountInfoData;
 using Fenvevo.Core.Services.Configuration;
+using Fenvevo.Core.Services.Messaging;
 using Fenvevo.Core.Workbench.Views.ViewManager;
 using Fenvevo.Device.Applications.CommonDeviceProperties;
 using ICSharpCode.Core;
@@ -82,6 +84,12 @@ namespace Fenvevo.Core.Workbench
             quickViewTree.ExpandAll();
             quickViewTree.AfterSelect += (sender, e) => ShowQuickView(e.Node);
             quickViewTree.SelectedNode = quickViewTree.Nodes[0];
+
+            // the list shows the new counters when the printers report them
+            GlobalEventHandler dataChanged = (sender, e) => BeginInvoke((MethodInvoker)(() => ShowQuickView(SelectedQVNode)));
+            EventManagerFactory.GetEventManager().AddHandler(AccountInfoMemoryDB.EVENT_ACCOUNTING_DATA_ALL_OPERATIONS, dataChanged);
+            Disposed += (sender, e) => EventManagerFactory.GetEventManager().RemoveHandler(
+                AccountInfoMemoryDB.EVENT_ACCOUNTING_DATA_ALL_OPERATIONS, dataChanged);
         }
 
         public static WorkbenchForm Instance { get; private set; }
