@@ -50,7 +50,7 @@ namespace Fenvevo.Controls
             this.closeWhenFinished = closeWhenFinished;
             Text = caption;
             ClientSize = new Size(480, 300);
-            StartPosition = FormStartPosition.CenterParent;
+            StartPosition = FormStartPosition.CenterScreen;
             progressBar.Visible = showProgressBar;
             details.SmallImageList = new ImageList();
             details.SmallImageList.Images.Add(SystemIcons.Information);
