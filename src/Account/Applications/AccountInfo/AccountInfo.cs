@@ -51,7 +51,6 @@ namespace Fenvevo.Account.Applications.AccountInfo
 
         private AccountInfo()
         {
-            CommonResources = new ResourceManager(LocalizeManager.ResourcesName, typeof(AccountInfo).Assembly) { IgnoreCase = true };
         }
 
         public static AccountInfo Instance { get; } = new AccountInfo();
@@ -59,7 +58,10 @@ namespace Fenvevo.Account.Applications.AccountInfo
         /// <summary>
         /// The localized texts, looked up whatever the case of their keys.
         /// </summary>
-        public ResourceManager CommonResources { get; private set; }
+        public ResourceManager CommonResources
+        {
+            get { return LocalizeManager.Resources; }
+        }
 
         /// <summary>
         /// The columns of the quick view.

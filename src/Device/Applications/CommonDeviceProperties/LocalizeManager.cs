@@ -8,16 +8,21 @@ namespace Fenvevo.Device.Applications.CommonDeviceProperties
     /// </summary>
     public static class LocalizeManager
     {
-        internal const string ResourcesName = "Fenvevo.Device.Applications.CommonDeviceProperties.Resources.LocalizedStrings";
-
-        private static readonly ResourceManager resources = new ResourceManager(ResourcesName, typeof(LocalizeManager).Assembly);
+        /// <summary>
+        /// The texts, looked up whatever the case of their keys (the counter summary asks for lower-case column ids).
+        /// </summary>
+        internal static readonly ResourceManager Resources = new ResourceManager(
+            "Fenvevo.Device.Applications.CommonDeviceProperties.Resources.LocalizedStrings", typeof(LocalizeManager).Assembly)
+        {
+            IgnoreCase = true,
+        };
 
         /// <summary>
         /// The text under the key, or null where there is none.
         /// </summary>
         public static string GetLocalized(string key)
         {
-            return resources.GetString(key);
+            return Resources.GetString(key);
         }
     }
 
