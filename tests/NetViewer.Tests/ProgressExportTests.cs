@@ -50,6 +50,22 @@ namespace NetViewer.Tests
         }
 
         [Test]
+        public void AccountPropertiesGoToCsvWithEachNameInOneField()
+        {
+            string file = Ui.NewFile("properties.csv");
+            using (Ui.Start(Ui.Printers.Replace("'Sales'", "'Sales, North'"), "Accounts"))
+            {
+                Ui.Run(() => Export.ExportAccountingPropertiesWithProgressBar(new List<string> { "200", "7" }, "d1", false, file,
+                    Export.AccountingDataExportType.AccountProperties), Progress(new List<string>()));
+            }
+
+            Assert.That(File.ReadAllLines(file).Skip(1), Is.EqualTo(new[]
+            {
+                "200,\"Sales, North\",Counter only,,,,,,,,,Port 2", "7,\"Team \"\"Seven\"\"\",Off,,,Reject,,,,,,Port 1",
+            }));
+        }
+
+        [Test]
         public void CountersOfAnAccountOnDevicesGoToCsvInTheOrderOfTheDevicesGiven()
         {
             string file = Ui.NewFile("counters.csv");

@@ -550,9 +550,9 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
            System.Text.StringBuilder tempString = new System.Text.StringBuilder();
            System.Text.StringBuilder tempString2 = new System.Text.StringBuilder();
             tempString.Append(account.AccountID + Separator);
-            tempString.Append(account.AccountName + Separator);
+            tempString.Append("\"" + (account.AccountName ?? "").Replace("\"", "\"\"") + "\"" + Separator);
             if (LocaleChecker.IsJapanChineseKorean)
-                tempString.Append(account.AccountSubName + Separator);
+                tempString.Append("\"" + (account.AccountSubName ?? "").Replace("\"", "\"\"") + "\"" + Separator);
 
             tempString2.Append(account.PrintTotalR + Separator);
             tempString2.Append(account.PrintFullColorR + Separator);
