@@ -41,7 +41,7 @@ namespace NetViewer.Tests
                 "Scan Total", "Scan (Fax)", "Fax Transmission Time",
             }));
             Assert.That(rows.Skip(1).Select(row => row[0]), Is.EqualTo(new[] { "7", "30", "200", "OTHER" }));
-            Assert.That(rows[1], Is.EqualTo(new[] { "7", "Team \\\"Seven\\\"", "70", "", "", "", "", "6", "025h01m01s" }));
+            Assert.That(rows[1], Is.EqualTo(new[] { "7", "Team \"Seven\"", "70", "", "", "", "", "6", "025h01m01s" }));
             Assert.That(rows[2].Take(3), Is.EqualTo(new[] { "30", "A&B <x>", "3" }));
         }
 

@@ -1150,7 +1150,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
         // 与えられたシート名に、'?', '*' が含まれた場合、'-'に置き換え
         sheetName = sheetName.Replace( '*', '-' ).Replace( '?', '-' );
 
-        xml.Append( "<Worksheet ss:Name=\"" + sheetName + "\">" );
+        xml.Append( "<Worksheet ss:Name=\"" + System.Security.SecurityElement.Escape( sheetName ) + "\">" );
         xml.Append( "<Table>" );
 
         #region size of cell
@@ -1207,13 +1207,10 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
                   else {
                     item = AccountInfo.AccountInfo.Instance.GetFormatedDataStringAlternative( colName, deviceID, data.ToString() );
                   }
-                  if (item != null) {
-                    item = item.Replace( "\"", "\\\"" );
-                  }
                 }
               }
               else {
-                item = alternativevalue.ToString().Replace( "\"", "\\\"" );
+                item = alternativevalue.ToString();
               }
               if ( item != null ) {
                 item = item.Replace( "&", "&amp;" ).Replace( "<", "&lt;" ).Replace( ">", "&gt;" );
