@@ -1049,15 +1049,15 @@ namespace Fenvevo.Account.Applications.AccountInfoExport.CounterSummary
             {
                 string DeviceID = null;
 
+                if (e.ColumnIndex < 0 || e.RowIndex < 0)
+                    return;
+
                 if (this.DBConstID == AccountInfoData.AccountInfoDBConstant.DEVICE_ID)
                 {
                     DeviceID = dGVCounterSummary.Rows[e.RowIndex].Cells[AccountInfoData.AccountInfoDBConstant.DEVICE_ID].Value.ToString();
                 }
                 string StatusICON = this.StatusConst + "_ICON";
                 string colName = this.dGVCounterSummary.Columns[e.ColumnIndex].Name;
-
-                if (e.ColumnIndex < 0)
-                    return;
 
                 if (dGVCounterSummary.Rows[e.RowIndex].Cells[StatusConst].Value.ToString() == Fenvevo.Device.Applications.CommonDeviceProperties.LocalizeManager.GetLocalized("Total"))
                 {
@@ -1645,7 +1645,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport.CounterSummary
             if (Fenvevo.Core.Workbench.WorkbenchForm.Instance.IsHelpFileENorJA)
             {
                 Help.ShowHelp(
-                    new Form(),
+                    this,
                     Fenvevo.Core.Workbench.WorkbenchForm.Instance.HelpFilePath,
                     HelpNavigator.Topic,
                     Fenvevo.Core.Workbench.HelpTopicTitles.GetNewTopicTitle(this.GetType().Name)
@@ -1654,7 +1654,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport.CounterSummary
             else
             {
                 Help.ShowHelp(
-                    new Form(),
+                    this,
                     Fenvevo.Core.Workbench.WorkbenchForm.Instance.HelpFilePath,
                     HelpNavigator.Topic,
                     Fenvevo.Core.Workbench.HelpTopicTitles.GetOldTopicTitle(this.GetType().Name)
