@@ -527,8 +527,8 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
       string Separator = ",";
 
       try {
-        System.IO.StreamWriter mStream =
-            new System.IO.StreamWriter(targetFilePath, false, System.Text.Encoding.UTF8);
+        using (System.IO.StreamWriter mStream =
+            new System.IO.StreamWriter(targetFilePath, false, System.Text.Encoding.UTF8)) {
         if((LocaleChecker.IsJapanChineseKorean)&&(!acclstColumnIds.Contains(XML_ACCOUNT_SUB_NAME)))
               acclstColumnIds.Insert(2,XML_ACCOUNT_SUB_NAME);
 
@@ -571,6 +571,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
         }
         #endregion
         mStream.Close();
+        }
       }
       #region catch (Exception ex)
       catch (IOException ex) {
@@ -710,6 +711,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
         }
         #endregion
 
+        using ( mStream ) {
         StringBuilder sb = new StringBuilder( 1000 );
 
         // identifier
@@ -753,6 +755,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
           mStream.Write( mStream.NewLine );
         }
         mStream.Close();
+        }
       }
       #region catch (Exception ex)
       catch ( Exception ex ) {
@@ -1053,6 +1056,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
         }
         #endregion
 
+        using ( mStream ) {
         // колонки
         int colCount = columns.Count;
         int i = 0;
@@ -1120,6 +1124,7 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
           #endregion
         }
         mStream.Close();
+        }
       }
       #region catch (Exception ex)
       catch ( Exception ex ) {
@@ -1230,11 +1235,12 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
         xml.Append( "</Workbook>\n" );
         try {
           System.IO.File.Delete( sFullPath );
-          System.IO.StreamWriter mStream =
-              new System.IO.StreamWriter( sFullPath, true, System.Text.Encoding.Unicode );
+          using ( System.IO.StreamWriter mStream =
+              new System.IO.StreamWriter( sFullPath, true, System.Text.Encoding.Unicode ) ) {
           mStream.Write( xml );
 
           mStream.Close();
+          }
         }
         #region catch (Exception ex)
         catch ( IOException ex ) {
