@@ -1383,15 +1383,15 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
       
       foreach ( System.Data.DataRow row in columns.Rows ) {
         if(!String.IsNullOrEmpty(idOf)) {
-          object authenticator = row[secondId];
-          if(!(authenticator is string) || idOf != (string)authenticator) {
+          object rowIdOf = row[secondId];
+          if(!(rowIdOf is string) || idOf != (string)rowIdOf) {
             // skip
             continue;
           }
         }
-        object authenticatee = row[firstId];
-        if ( authenticatee is string ) {
-          string foundId = ( string )authenticatee;
+        object rowId = row[firstId];
+        if ( rowId is string ) {
+          string foundId = ( string )rowId;
           if ( ids.Contains( foundId ) ) {
             string deviceID = (string)row[deviceIndex];
             Dictionary<string, object> columnValue = null;
