@@ -741,15 +741,15 @@ namespace Fenvevo.Account.Applications.AccountInfoExport {
 
         // body
         NaturalComparer nc = new NaturalComparer();
-        List<string> decreasingKeys = new List<string>();
+        List<string> sortedKeys = new List<string>();
         foreach (var pair in accountIDs )
         {
-          decreasingKeys.Add( pair.Key );
+          sortedKeys.Add( pair.Key );
         }
-        decreasingKeys.Sort( ( IComparer<string> )nc );
+        sortedKeys.Sort( ( IComparer<string> )nc );
 
         String description = String.Empty;
-        foreach(string ID in decreasingKeys) {
+        foreach(string ID in sortedKeys) {
           accountIDs.TryGetValue( ID, out description );
           mStream.Write(String.Format("\"'{0}\",\"'{1}\"", description.Replace( "\"", "\"\"" ), ID));
           mStream.Write( mStream.NewLine );
